@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using WelviTro.FsFsdb;
-using WelviTro.FsSfInterface;
 using WelviTro.FsUiElements;
 
 namespace WelviTro.FsSf_TBS

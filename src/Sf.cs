@@ -730,15 +730,16 @@ namespace WelviTro.FsSf_TBS
 			if (_participants.Count > 0)
 			{
 				_participants.Sort(new TbsParticipant.TurnpointArrivalTimesComparator(turnpointNumber));
-				for (int i = 0; i < _participants.Count - 1; i++)
+				for (int i = 0; i < _participants.Count; i++)
 				{
 					TbsParticipant participant = _participants[i];
 					// The bonus result is created before the break checks, so every pilot reached
 					// here has a BonusResult for RankByTotalSprintBonus.
 					participant.InitBonusResult(_taskDefinition.TbsTurnpoints.Count);
-					// The comparator puts pilots without a crossing after those with one, so the
-					// first null ends the ranking for this turnpoint.
-					if (participant.TurnpointTimes[turnpointNumber - 1] == null)
+					// The comparator puts pilots without a crossing (or without any times, who did
+					// not fly) after those with one, so the first null ends the ranking for this
+					// turnpoint.
+					if (participant.TurnpointTimes == null || participant.TurnpointTimes[turnpointNumber - 1] == null)
 					{
 						break;
 					}
@@ -770,7 +771,7 @@ namespace WelviTro.FsSf_TBS
 				_participants.Sort(new TbsParticipant.SprintBonusComparator());
 				int rank = 1;
 				int stackedRanks = 0;
-				for (int i = 0; i < _participants.Count - 1; i++)
+				for (int i = 0; i < _participants.Count; i++)
 				{
 					TbsParticipant participant = _participants[i];
 					if (participant.BonusResult != null)
@@ -1274,14 +1275,14 @@ namespace WelviTro.FsSf_TBS
 
 		private double CalculateLaunchValidity()
 		{
-			double minLaunch = 1 - _tbsParameter.Nom_launch;
+			double minLaunch = 1 - (double)_tbsParameter.Nom_launch;
 			double launch = (double)_taskScoreParams.NumberOfPilotsFlying / (double)_taskScoreParams.NumberOfPilotsPresent;
 			// Launch validity is a linear ramp clamped to 0..1, with minLaunch = 1 - Nom_launch.
 			// For example, with Nom_launch 0.96, minLaunch is 0.04 and the result is launch / 0.92
 			// - 0.0417. If every present pilot flew (launch 1.0), that gives about 1.045, which is
 			// clamped to 1. If half flew (launch 0.5), the validity is about 0.502.
 			return Math.Min(1, 
-				Math.Max(0, launch / (_tbsParameter.Nom_launch - minLaunch) - minLaunch/_tbsParameter.Nom_launch));
+				Math.Max(0, launch / ((double)_tbsParameter.Nom_launch - minLaunch) - minLaunch/(double)_tbsParameter.Nom_launch));
 		}
 
 		#endregion

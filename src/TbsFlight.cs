@@ -184,7 +184,7 @@ namespace WelviTro.FsSf_TBS
                         // radius. For example, 20000 + 3000 - 21000 = 2000, which is less than
                         // 3000, so the pilot has crossed out and it counts as reached.
                         _distanceToFirstMissedTpWithAltBonus = _task_definition.TaskDistances[_indexOfFirstMissedTpWithAltBonus] + _task_definition.Turnpoints[_indexOfFirstMissedTpWithAltBonus].Radius - _bonus_distance;
-                        _bonusDistanceGoesBeyondFirstMissedTp = _distanceToFirstMissedTpWithAltBonus >= _task_definition.Turnpoints[_indexOfFirstMissedTpWithAltBonus].Radius;
+                        _bonusDistanceGoesBeyondFirstMissedTp = _distanceToFirstMissedTpWithAltBonus < _task_definition.Turnpoints[_indexOfFirstMissedTpWithAltBonus].Radius;
                     }
                     else
                     {

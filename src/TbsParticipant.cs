@@ -194,8 +194,8 @@ namespace WelviTro.FsSf_TBS
         }
 
         /// <summary>
-        /// Orders participants by ascending total bonus time; those without a bonus result sort
-        /// last.
+        /// Orders participants by descending total bonus time, so the largest bonus ranks first;
+        /// those without a bonus result sort last.
         /// </summary>
         internal class SprintBonusComparator : System.Collections.Generic.IComparer<TbsParticipant>
         {
@@ -222,11 +222,11 @@ namespace WelviTro.FsSf_TBS
                 }
                 if (x.BonusResult.TotalBonusTime > y.BonusResult.TotalBonusTime)
                 {
-                    return 1;
+                    return -1;
                 }
                 else
                 {
-                    return -1;
+                    return 1;
                 }
             }
 

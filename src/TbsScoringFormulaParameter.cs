@@ -3,7 +3,6 @@ using System.Xml;
 using System.Globalization;
 using WelviTro.FsUtil;
 using WelviTro.FsFsdb;
-using WelviTro.FsSfInterface;
 
 
 namespace WelviTro.FsSf_TBS

@@ -23,7 +23,7 @@ namespace WelviTro.FsSf_TBS
     /// Dictionary containing relevant attributes and values
     /// </param>
     public TbsTaskBonusParticipant(int participantId, Dictionary<string, string> dic)
-      : base(participantId, dic, "FsResult.TbsBonusResult.totalBonusTime", "FsResult.TbsBonusResult.totalBonusrank")
+      : base(participantId, dic, "FsResult.TbsBonusResult.totalBonusTime", "FsResult.TbsBonusResult.totalBonusRank")
     {
       
     }

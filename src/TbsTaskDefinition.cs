@@ -137,8 +137,8 @@ namespace WelviTro.FsSf_TBS
             TbsScoringFormulaParameter sfp_e =
                 new TbsScoringFormulaParameter(
                     this.GetScoreParameters(), 0, true);
-            double buf = sfp_e.Turnpoint_radius_tolerance;
-            double mout = sfp_e.Turnpoint_radius_minimum_absolute_tolerance;
+            double buf = (double)sfp_e.Turnpoint_radius_tolerance;
+            double mout = (double)sfp_e.Turnpoint_radius_minimum_absolute_tolerance;
             // Applies the radius tolerance (at least the minimum absolute tolerance) and then
             // moves 1 m inward. For example, an entry with radius 1000, a tolerance of 0.005 and a
             // minimum of 5 gives outside = max(5, 1000 - 1000/1.005 ≈ 4.98) = 5, so the new radius

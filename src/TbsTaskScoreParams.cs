@@ -1,6 +1,5 @@
 using System;
 using WelviTro.FsFsdb;
-using WelviTro.FsSfInterface;
 using WelviTro.FsUtil;
 
 
