@@ -300,10 +300,10 @@ namespace WelviTro.FsSf_TBS
 			if (xe_t == null)
 				throw new ApplicationException("'xe_task_clone' parameter was null");
 			msg = "";
-			LoadTask(xe_t);
-			LoadAllParticipants(xe_t);
 			try
 			{
+				LoadTask(xe_t);
+				LoadAllParticipants(xe_t);
 				_taskDefinition.ClearAdHocGoal();
 				// In a stopped task, virtual turnpoint times must exist before the parameters are
 				// counted, since they can set finish times and TimeOfLastPilotInGoal.

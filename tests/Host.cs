@@ -65,8 +65,10 @@ namespace WelviTro.FsSf_TBS.Tests
 		}
 		public void Fly(int t, int id, double kmh, params (double lat, double lon, int alt)[] points)
 		{
-			File.WriteAllText(Path.Combine(Dir, "t" + t, id + ".igc"), Igc(new DateTime(2026, 7, t, 9, 30, 0), kmh, points));
+			File.WriteAllText(Path.Combine(Dir, "t" + t, id + ".igc"), Igc(new DateTime(2026, 7, t, 9, 30, 0), kmh, points, Stay));
 		}
+		/// <summary>Minutes the next logs stay at their last point.</summary>
+		public int Stay = 2;
 		/// <summary>Checks every pilot who has a log, as the host does.</summary>
 		public void CheckAll(int t = 1)
 		{
@@ -86,16 +88,16 @@ namespace WelviTro.FsSf_TBS.Tests
 		}
 
 		/// <summary>IGC text: B records every 30 s along the legs, ending with a few minutes on the ground at the last point.</summary>
-		public static string Igc(DateTime start, double kmh, (double lat, double lon, int alt)[] points, bool baro = true)
+		public static string Igc(DateTime start, double kmh, (double lat, double lon, int alt)[] points, int stay = 2)
 		{
 			var legs = new List<(double lat, double lon, int alt, double kmh)> { (L.lat, L.lon, 1500, 0), (46.01, 8.0, 2000, 20), (46.012, 8.015, 2400, 4), (46.015, 8.0, 2500, 4) };
 			legs.AddRange(points.Select(p => (p.lat, p.lon, p.alt, kmh)));
 			var last = legs.Last();
-			legs.Add((last.lat, last.lon + 0.0003, last.alt, 1));
+			legs.Add((last.lat, last.lon + 0.0003, last.alt, 0.023 * 60 / stay));
 			var sb = new StringBuilder("AXXX stand-in\r\nHFDTE" + start.ToString("ddMMyy") + "\r\n");
 			DateTime t = start;
 			Action<double, double, double> b = (la, lo, alt) => sb.AppendFormat(CultureInfo.InvariantCulture,
-				"B{0:HHmmss}{1:00}{2:00000}N{3:000}{4:00000}EA{5:00000}{6:00000}\r\n", t, (int)la, (la - (int)la) * 60000, (int)lo, (lo - (int)lo) * 60000, baro ? alt : 0, alt + 20);
+				"B{0:HHmmss}{1:00}{2:00000}N{3:000}{4:00000}EA{5:00000}{6:00000}\r\n", t, (int)la, (la - (int)la) * 60000, (int)lo, (lo - (int)lo) * 60000, alt, alt + 20);
 			b(legs[0].lat, legs[0].lon, legs[0].alt);
 			for (int i = 1; i < legs.Count; i++)
 			{
