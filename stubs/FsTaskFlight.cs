@@ -110,7 +110,6 @@ namespace WelviTro.FsTaskFlight
 	{
 		protected bool _useTracklogFilter;
 		protected bool _ignoreMissingTracklogpointsInsideFirstTurnpoint;
-		protected bool _allow_goal_if_ess_in_stopped_task;
 		protected double _jump_the_gun_max;
 		protected bool _use_semi_circle_control_zone_for_goal_line;
 
@@ -119,7 +118,6 @@ namespace WelviTro.FsTaskFlight
 		{
 			_useTracklogFilter = useTracklogFilter;
 			_ignoreMissingTracklogpointsInsideFirstTurnpoint = ignoreMissingTracklogpointsInsideFirstTurnpoint;
-			_allow_goal_if_ess_in_stopped_task = allow_goal_if_ess_in_stopped_task;
 			_use_semi_circle_control_zone_for_goal_line = scoreFormulaParameter != null && scoreFormulaParameter.Use_semi_circle_control_zone_for_goal_line;
 		}
 		public abstract IFlight GetFlight(FsTaskDefinition task_def, FsTaskState task_state, ITracklog tracklog);

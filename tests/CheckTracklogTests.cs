@@ -14,7 +14,7 @@ namespace WelviTro.FsSf_TBS.Tests
 		public void GoalPilotGetsFullDistanceSpeedSectionTimesAndEveryCrossing()
 		{
 			var c = new Comp();
-			c.Fly(1, 36, (N.lat, N.lon, 1900), (E.lat, E.lon, 1500), (G.lat, G.lon, 500));
+			c.Fly(1, 36, North, East, Goal);
 			c.CheckAll();
 			Assert.Equal("33.803", c.Att(1, "FsFlightData", "distance"));
 			Assert.Equal("1", c.Att(1, "FsFlightData", "reached_goal"));
@@ -29,7 +29,7 @@ namespace WelviTro.FsSf_TBS.Tests
 		public void PilotLandingShortOfATurnpointGetsItAsFirstMissedWithTheClosestDistanceToItsCentre()
 		{
 			var c = new Comp();
-			c.Fly(1, 32, (N.lat, N.lon, 1500), (46.1, 8.10, 700));
+			c.Fly(1, 32, North, (46.1, 8.10, 700));
 			c.CheckAll();
 			XmlElement x = (XmlElement)c.Pilot(1).SelectSingleNode("FsFlightData/FsTurnpointCrossings");
 			Assert.Equal("3", x.GetAttribute("indexOfFirstMissedTp"));
@@ -64,7 +64,7 @@ namespace WelviTro.FsSf_TBS.Tests
 		public void KmlLogIsCheckedAndWarnedOfMissingBaroAltitude()
 		{
 			var c = new Comp();
-			string igc = Igc(new System.DateTime(2026, 7, 1, 9, 30, 0), 36, new[] { (N.lat, N.lon, 1900), (E.lat, E.lon, 1500), (G.lat, G.lon, 500) });
+			string igc = Igc(new System.DateTime(2026, 7, 1, 9, 30, 0), 36, new[] { North, East, Goal });
 			var fixes = igc.Split('\n').Where(l => l.StartsWith("B")).Select(l => string.Format(System.Globalization.CultureInfo.InvariantCulture,
 				"<when>2026-07-01T{0}:{1}:{2}Z</when><gx:coord>{3} {4} {5}</gx:coord>", l.Substring(1, 2), l.Substring(3, 2), l.Substring(5, 2),
 				int.Parse(l.Substring(15, 3)) + int.Parse(l.Substring(18, 5)) / 60000.0, int.Parse(l.Substring(7, 2)) + int.Parse(l.Substring(9, 5)) / 60000.0, l.Substring(30, 5)));

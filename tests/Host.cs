@@ -17,6 +17,8 @@ namespace WelviTro.FsSf_TBS.Tests
 	class Comp
 	{
 		public static readonly (double lat, double lon) L = (46.0, 8.0), N = (46.1, 8.0), E = (46.1, 8.15), G = (46.0, 8.15);
+		/// <summary>The course's turnpoints as points of a flight, with the altitude there.</summary>
+		public static readonly (double, double, int) North = (N.lat, N.lon, 1900), East = (E.lat, E.lon, 1500), Goal = (G.lat, G.lon, 500);
 		const string Course = "<FsTurnpoint id='LAUNCH' lat='46.0' lon='8.0' radius='400' altitude='1500' open='@11:00:00+02:00' close='@13:00:00+02:00'/>"
 			+ "<FsTurnpoint id='START' lat='46.0' lon='8.0' radius='3000' altitude='1500' open='@12:00:00+02:00' close='@14:00:00+02:00'/>"
 			+ "<FsTurnpoint id='NORTH' lat='46.1' lon='8.0' radius='1000' altitude='600' open='@12:00:00+02:00' close='@18:00:00+02:00' SPRINT/>"

@@ -10,7 +10,6 @@ namespace WelviTro.FsSf_TBS.Tests
 	/// <summary>J6, J7 and J8: task, competition and team results of two scored tasks.</summary>
 	public class ResultsTests
 	{
-		static readonly (double, double, int) North = (N.lat, N.lon, 1900), East = (E.lat, E.lon, 1500), Goal = (G.lat, G.lon, 500);
 		static readonly List<int> All = new List<int> { 1, 2, 3, 4 };
 
 		/// <summary>

@@ -10,7 +10,6 @@ namespace WelviTro.FsSf_TBS.Tests
 	/// <summary>J3 and J4: defining sprints and scoring a task.</summary>
 	public class ScoreTaskTests
 	{
-		static readonly (double, double, int) North = (N.lat, N.lon, 1900), East = (E.lat, E.lon, 1500), Goal = (G.lat, G.lon, 500);
 
 		static string Res(Comp c, int id, string att) { return c.Att(id, "FsResult", att); }
 		static TimeSpan T(string s) { return TimeSpan.Parse(s); }
