@@ -155,7 +155,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_nomLaunch.Name = "ctr_nomLaunch";
 			this.ctr_nomLaunch.Size = new System.Drawing.Size(80, 26);
 			this.ctr_nomLaunch.TabIndex = 1;
-			this.ctr_nomLaunch.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label2
 			// 
@@ -182,7 +181,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_nomGoal.Name = "ctr_nomGoal";
 			this.ctr_nomGoal.Size = new System.Drawing.Size(80, 26);
 			this.ctr_nomGoal.TabIndex = 2;
-			this.ctr_nomGoal.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label3
 			// 
@@ -209,7 +207,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_maxAdjSpeedFactor.Name = "ctr_maxAdjSpeedFactor";
 			this.ctr_maxAdjSpeedFactor.Size = new System.Drawing.Size(80, 26);
 			this.ctr_maxAdjSpeedFactor.TabIndex = 3;
-			this.ctr_maxAdjSpeedFactor.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label4
 			// 
@@ -236,7 +233,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_minAdjSpeedFactor.Name = "ctr_minAdjSpeedFactor";
 			this.ctr_minAdjSpeedFactor.Size = new System.Drawing.Size(80, 26);
 			this.ctr_minAdjSpeedFactor.TabIndex = 4;
-			this.ctr_minAdjSpeedFactor.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label5
 			// 
@@ -263,7 +259,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_maxGoalTimeBottomFactor.Name = "ctr_maxGoalTimeBottomFactor";
 			this.ctr_maxGoalTimeBottomFactor.Size = new System.Drawing.Size(80, 26);
 			this.ctr_maxGoalTimeBottomFactor.TabIndex = 5;
-			this.ctr_maxGoalTimeBottomFactor.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label6
 			// 
@@ -290,7 +285,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_maxGoalTimeTopFactor.Name = "ctr_maxGoalTimeTopFactor";
 			this.ctr_maxGoalTimeTopFactor.Size = new System.Drawing.Size(80, 26);
 			this.ctr_maxGoalTimeTopFactor.TabIndex = 6;
-			this.ctr_maxGoalTimeTopFactor.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label7
 			// 
@@ -317,7 +311,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_turnpointRadiusTolerance.Name = "ctr_turnpointRadiusTolerance";
 			this.ctr_turnpointRadiusTolerance.Size = new System.Drawing.Size(80, 26);
 			this.ctr_turnpointRadiusTolerance.TabIndex = 7;
-			this.ctr_turnpointRadiusTolerance.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label8
 			// 
@@ -338,7 +331,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_scoreBackTime.Name = "ctr_scoreBackTime";
 			this.ctr_scoreBackTime.Size = new System.Drawing.Size(80, 26);
 			this.ctr_scoreBackTime.TabIndex = 8;
-			this.ctr_scoreBackTime.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label9
 			// 
@@ -359,7 +351,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_bonusGr.Name = "ctr_bonusGr";
 			this.ctr_bonusGr.Size = new System.Drawing.Size(80, 26);
 			this.ctr_bonusGr.TabIndex = 9;
-			this.ctr_bonusGr.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label10
 			// 
@@ -380,7 +371,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_sprintWinnerBonus.Name = "ctr_sprintWinnerBonus";
 			this.ctr_sprintWinnerBonus.Size = new System.Drawing.Size(80, 26);
 			this.ctr_sprintWinnerBonus.TabIndex = 10;
-			this.ctr_sprintWinnerBonus.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label11
 			// 
@@ -401,7 +391,6 @@ namespace WelviTro.FsSf_TBS
 			this.ctr_sprintBonusGap.Name = "ctr_sprintBonusGap";
 			this.ctr_sprintBonusGap.Size = new System.Drawing.Size(80, 26);
 			this.ctr_sprintBonusGap.TabIndex = 11;
-			this.ctr_sprintBonusGap.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// label12
 			// 

@@ -11,8 +11,8 @@ namespace WelviTro.FsUiElements
 
 		public FrmDlg()
 		{
-			ctr_ok = new Button { Name = "ctr_ok", Text = "OK", Size = new Size(75, 26), DialogResult = DialogResult.OK };
-			ctr_cancel = new Button { Name = "ctr_cancel", Text = "Cancel", Size = new Size(75, 26), DialogResult = DialogResult.Cancel };
+			ctr_ok = new Button { Name = "ctr_ok", Text = "OK", Size = new Size(45, 23), AutoSize = true, DialogResult = DialogResult.OK };
+			ctr_cancel = new Button { Name = "ctr_cancel", Text = "Cancel", Size = new Size(45, 23), AutoSize = true, DialogResult = DialogResult.Cancel };
 			Controls.Add(ctr_ok);
 			Controls.Add(ctr_cancel);
 			AcceptButton = ctr_ok;
