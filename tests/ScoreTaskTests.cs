@@ -143,24 +143,38 @@ namespace WelviTro.FsSf_TBS.Tests
 		}
 
 		[Fact]
-		public void SprintsDialogNumbersTheTickedTurnpointsOnOk()
+		public void SprintsDialogNumbersTheTickedTurnpointsOnOkAndWritesNothingOnCancel()
 		{
 			var c = new Comp();
+			Func<string[]> sprints = () => c.Task().SelectNodes("FsTaskDefinition/FsTurnpoint").Cast<XmlElement>().Select(t => t.GetAttribute("sprint_goal_index")).ToArray();
 			using (var main = new Form())
 			{
 				main.Show();
-				bool ok = false;
+				bool ok = true;
 				Dialogs.Answer(() => ok = c.Sf().PreScoreTask(c.Task()), (Dialogs.Named("FrmTbsSprints"), f =>
 				{
-					var list = Dialogs.Get<CheckedListBox>(f, "ctr_TurnPointsList");
+					Dialogs.Get<CheckedListBox>(f, "ctr_TurnPointsList").SetItemChecked(2, true);
+					Dialogs.Get<Button>(f, "ctr_cancel").PerformClick();
+				}));
+				Assert.False(ok);
+				Assert.Equal(new[] { "", "", "", "", "" }, sprints());
+				CheckedListBox list = null;
+				bool[] afterAll = null;
+				Dialogs.Answer(() => ok = c.Sf().PreScoreTask(c.Task()), (Dialogs.Named("FrmTbsSprints"), f =>
+				{
+					list = Dialogs.Get<CheckedListBox>(f, "ctr_TurnPointsList");
+					f.Controls.OfType<Button>().First(b => b.Text == "&All").PerformClick();
+					afterAll = Enumerable.Range(0, 5).Select(i => list.GetItemCheckState(i) == CheckState.Checked).ToArray();
+					f.Controls.OfType<Button>().First(b => b.Text == "C&lear").PerformClick();
 					list.SetItemChecked(2, true);
 					list.SetItemChecked(3, true);
 					Dialogs.Ok(f);
 				}));
 				Assert.True(ok);
+				// All ticks the turnpoints after SS up to ES; SS and those before stay out.
+				Assert.Equal(new[] { false, false, true, true, true }, afterAll);
 			}
-			XmlNodeList tps = c.Task().SelectNodes("FsTaskDefinition/FsTurnpoint");
-			Assert.Equal(new[] { "", "", "1", "2", "" }, tps.Cast<XmlElement>().Select(t => t.GetAttribute("sprint_goal_index")));
+			Assert.Equal(new[] { "", "", "1", "2", "" }, sprints());
 		}
 	}
 }
