@@ -221,9 +221,8 @@ namespace WelviTro.FsFsdb
 		protected Geopoint[] _goal_line;
 		readonly XmlElement _xe_sf;
 
-		/// <summary>
-		/// Reads the task definition; with apply_ad_hoc_goal the route ends at a stored ad hoc goal.
-		/// </summary>
+		/// <summary>Reads the task definition.</summary>
+		/// <param name="apply_ad_hoc_goal">Not used by the stand-in: the route is read as stored.</param>
 		public FsTaskDefinition(XmlElement xe_FsTaskDefinition, XmlElement xe_FsScoreFormula, bool apply_ad_hoc_goal)
 		{
 			_xe_sf = xe_FsScoreFormula;
@@ -235,12 +234,6 @@ namespace WelviTro.FsFsdb
 			EsTpNo = Util.ParseInt(td.GetAttribute("es"), out i) ? i : Turnpoints.Count;
 			if (Util.ParseInt(td.GetAttribute("goal_altitude"), out i))
 				_goal_altitude = i;
-			if (apply_ad_hoc_goal && Util.ParseInt(td.GetAttribute("ad_hoc_goal_index"), out i) && i > 0 && i < Turnpoints.Count)
-			{
-				Turnpoints.RemoveRange(i, Turnpoints.Count - i);
-				if (Util.ParseInt(td.GetAttribute("ad_hoc_goal_radius"), out int r))
-					Turnpoints[i - 1].Radius = r;
-			}
 			double d;
 			QnhSetting = Util.ParseDouble(td.GetAttribute("qnh_setting"), out d) ? d : 1013.25;
 			TypeOfTask = td.GetAttribute("type") == "RACE" ? TaskType.RACE : TaskType.ELAPSED_TIME;
