@@ -138,10 +138,9 @@ namespace WelviTro.FsSf_TBS
 				}
 
 				double distance = flight.Distance;
-				if (td.TypeOfTask != FsTaskDefinition.TaskType.RACE)
 				{
-					// In non-race tasks the distance is capped at the task distance, and speed
-					// section times are recorded. Race tasks store none of these.
+					// The distance is capped at the task distance, and speed section times are
+					// recorded, in race and elapsed-time tasks alike.
 					if (distance > task_flown_distance)
 					{
 						distance = task_flown_distance;
@@ -743,8 +742,8 @@ namespace WelviTro.FsSf_TBS
 					{
 						break;
 					}
-					if (i > 0 && participant.TurnpointTimes[turnpointNumber - 1] ==
-						_participants[i - 1].TurnpointTimes[turnpointNumber - 1])
+					if (i > 0 && participant.TurnpointTimes[turnpointNumber - 1].Utc_time ==
+						_participants[i - 1].TurnpointTimes[turnpointNumber - 1].Utc_time)
 					{
 						actShare = _participants[i - 1].BonusResult.TurnpointRank(turnpointNumber - 1);
 						stackedShares++;

@@ -32,9 +32,9 @@ namespace WelviTro.FsSf_TBS
     public TbsTurnpointBonusParticipant(int participantId, Dictionary<string, string> dic, int tpIndex)
       : base(participantId, dic, "FsResult.TbsBonusResult.bonusTime_" + tpIndex.ToString(), "FsResult.TbsBonusResult.rank_" + tpIndex.ToString())
     {
-      // The indexer throws KeyNotFoundException if the crossing time key for this turnpoint is
-      // missing.
-      _arrival = dic["FsFlightData.FsTurnpointCrossings.TP" + tpIndex.ToString() + ".time"];
+      // A crossing that is not in the flight data, such as a virtual one in a stopped task,
+      // leaves the arrival time empty.
+      _arrival = dic.TryGetValue("FsFlightData.FsTurnpointCrossings.TP" + tpIndex.ToString() + ".time", out string arrival) ? arrival : "";
     }
 
     #endregion // Constructor

@@ -107,6 +107,23 @@ namespace WelviTro.FsSf_TBS.Tests
 		}
 
 		[Fact]
+		public void TaskResultListsASprintBonusFromAVirtualCrossingInAStoppedTask()
+		{
+			var c = new Comp(formula: "bonus_gr='4'", state: "STOPPED");
+			((XmlElement)c.Task().SelectSingleNode("FsTaskDefinition/FsTurnpoint[@id='GOAL']")).SetAttribute("sprint_goal_index", "1");
+			c.Fly(1, 36, North, East, Goal);
+			c.Stay = 60;
+			// 2 km north of goal at 1200 m at the stop: the altitude bonus carries pilot 2 to goal.
+			c.Fly(2, 30, North, East, (46.018, 8.15, 1200));
+			c.CheckAll();
+			c.Score();
+			c.Sf().CreateTaskResults(c.Fsdb, 1, All, "R", "T");
+			XmlElement p2 = (XmlElement)c.Task().SelectSingleNode("FsTaskResults/FsTaskResult/TbsBonusResults/TbsTurnpointBonusResult[@name='GOAL']/*[@id='2']");
+			Assert.Equal("2", p2.GetAttribute("rank"));
+			Assert.Equal("", p2.GetAttribute("arrival_time"));
+		}
+
+		[Fact]
 		public void ResultsOfAnUnscoredTaskAreRefused()
 		{
 			var c = new Comp();

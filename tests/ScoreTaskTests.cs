@@ -35,6 +35,36 @@ namespace WelviTro.FsSf_TBS.Tests
 		}
 
 		[Fact]
+		public void PilotsWhoReachTheSprintTurnpointInTheSameSecondShareItsRankAndBonus()
+		{
+			var c = new Comp(sprint: "sprint_goal_index='1'");
+			c.Fly(1, 36, North, East, Goal);
+			c.Fly(2, 32, North, East, Goal);
+			c.Fly(3, 32, North, (46.1, 8.10, 700));
+			c.Fly(4, 28, North, East, Goal);
+			c.CheckAll();
+			c.Score();
+			Assert.Equal(new[] { "1", "2", "2", "4" }, new[] { 1, 2, 3, 4 }.Select(id => c.Att(id, "FsResult/TbsBonusResult", "rank_2")));
+			Assert.Equal(new[] { "00:01:00", "00:00:55", "00:00:55", "00:00:45" },
+				new[] { 1, 2, 3, 4 }.Select(id => c.Att(id, "FsResult/TbsBonusResult", "bonusTime_2")));
+		}
+
+		[Fact]
+		public void RaceTaskIsScoredFromTheStartGate()
+		{
+			var c = new Comp();
+			((XmlElement)c.Task().SelectSingleNode("FsTaskDefinition")).SetAttribute("type", "RACE");
+			c.Fly(1, 36, North, East, Goal);
+			c.Fly(2, 30, North, East, Goal);
+			c.Fly(3, 32, North, (46.1, 8.10, 700));
+			c.CheckAll();
+			c.Score();
+			Assert.Equal("2026-07-01T12:00:00+02:00", Res(c, 1, "started_ss"));
+			Assert.Equal(new[] { "1", "2", "3" }, new[] { 1, 2, 3 }.Select(id => Res(c, id, "rank")));
+			Assert.True(T(Res(c, 1, "ss_time")) > T("01:00:00"));
+		}
+
+		[Fact]
 		public void WithNobodyInGoalTheFurthestMissedTurnpointBecomesAnAdHocGoal()
 		{
 			var c = new Comp();
