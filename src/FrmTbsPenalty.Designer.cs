@@ -338,6 +338,7 @@ namespace WelviTro.FsSf_TBS
             this.rb_penalty.TabIndex = 3;
             this.rb_penalty.Text = "Penalty";
             this.rb_penalty.UseVisualStyleBackColor = true;
+            this.rb_penalty.CheckedChanged += new System.EventHandler(this.rb_CheckedChanged);
             // 
             // lbl_colon2
             // 

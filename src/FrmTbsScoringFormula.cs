@@ -63,8 +63,10 @@ namespace WelviTro.FsSf_TBS
 			// Current values are stored first so the advanced dialog works on them; they stay
 			// stored even if this dialog is then cancelled.
 			SetFsScoreFormula();
-			FrmTbsAdvancedSettings frm = new FrmTbsAdvancedSettings(scoringFormulaParameter_);
-			frm.ShowDialog();
+			using (FrmTbsAdvancedSettings frm = new FrmTbsAdvancedSettings(scoringFormulaParameter_))
+			{
+				frm.ShowDialog();
+			}
 		}
 
         private void ctr_useProgressBonus_CheckedChanged(object sender, EventArgs e)

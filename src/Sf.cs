@@ -53,12 +53,14 @@ namespace WelviTro.FsSf_TBS
 		#region ISf Members
 		public virtual bool EditScoreFormula(XmlElement xe_sf_clone, int fai_sanctioning, bool is_pg_comp)
 		{
-			FrmTbsScoringFormula f = new FrmTbsScoringFormula(xe_sf_clone, fai_sanctioning, is_pg_comp);
-			if (f.ShowDialog() != DialogResult.OK)
+			using (FrmTbsScoringFormula f = new FrmTbsScoringFormula(xe_sf_clone, fai_sanctioning, is_pg_comp))
 			{
-				return false;
+				if (f.ShowDialog() != DialogResult.OK)
+				{
+					return false;
+				}
+				return true;
 			}
-			return true;
 		}
 		public override void ChangeFaiSanctioning(XmlElement xe_sf, int fai_sanctioning)
 		{
@@ -177,6 +179,7 @@ namespace WelviTro.FsSf_TBS
 				catch (Exception x)
 				{
 					MessageBox.Show("Could not set FlightData for '" + tplf + "'\r\n" + x.ToString());
+					return false;
 				}
 				string warning = "";
 				if (sp.Use_GPS_alt)

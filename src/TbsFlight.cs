@@ -16,7 +16,7 @@ namespace WelviTro.FsSf_TBS
 
         public override IfSfInterface.IFlight GetFlight(FsTaskDefinition task_def, FsTaskState task_state, IfSfInterface.ITracklog tracklog)
         {
-            return new TbsFlight(task_def, task_state, (Tracklog)tracklog, _useTracklogFilter, _ignoreMissingTracklogpointsInsideFirstTurnpoint, _jump_the_gun_max, _use_semi_circle_control_zone_for_goal_line, false, false, false);
+            return new TbsFlight(task_def, task_state, (Tracklog)tracklog, _useTracklogFilter, _ignoreMissingTracklogpointsInsideFirstTurnpoint, _jump_the_gun_max, _use_semi_circle_control_zone_for_goal_line, false, false, _allow_goal_if_ess_in_stopped_task);
         }
     }
 

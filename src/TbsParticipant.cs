@@ -175,9 +175,8 @@ namespace WelviTro.FsSf_TBS
                 {
                     return -1; // reached => sort earlier than not reached
                 }
-                // Reference equality on the Time objects; equal times held in separate objects are
-                // settled by the Utc_time checks below.
-                if (x.TurnpointTimes[turnpointIndex_] == y.TurnpointTimes[turnpointIndex_])
+                // Equal times, even when held in separate Time objects, compare as equal.
+                if (x.TurnpointTimes[turnpointIndex_].Utc_time == y.TurnpointTimes[turnpointIndex_].Utc_time)
                 {
                     return 0;
                 }

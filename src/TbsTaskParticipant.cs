@@ -51,8 +51,8 @@ namespace WelviTro.FsSf_TBS
       }
       if (_dictionary.ContainsKey("FsResult.missingdistance"))
       {
-        // Parsed with the current culture, unlike the invariant formatting used on output.
-        _missing_distance = Double.Parse(_dictionary["FsResult.missingdistance"]); ;
+        // Parsed with the invariant culture it is stored in.
+        _missing_distance = Double.Parse(_dictionary["FsResult.missingdistance"], NFI); ;
       }
     }
 

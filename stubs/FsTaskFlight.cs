@@ -112,12 +112,14 @@ namespace WelviTro.FsTaskFlight
 		protected bool _ignoreMissingTracklogpointsInsideFirstTurnpoint;
 		protected double _jump_the_gun_max;
 		protected bool _use_semi_circle_control_zone_for_goal_line;
+		protected bool _allow_goal_if_ess_in_stopped_task;
 
 		protected FlightFactory(bool useTracklogFilter, bool ignoreMissingTracklogpointsInsideFirstTurnpoint,
 			bool allow_goal_if_ess_in_stopped_task, ScoreFormulaParameter scoreFormulaParameter)
 		{
 			_useTracklogFilter = useTracklogFilter;
 			_ignoreMissingTracklogpointsInsideFirstTurnpoint = ignoreMissingTracklogpointsInsideFirstTurnpoint;
+			_allow_goal_if_ess_in_stopped_task = allow_goal_if_ess_in_stopped_task;
 			_use_semi_circle_control_zone_for_goal_line = scoreFormulaParameter != null && scoreFormulaParameter.Use_semi_circle_control_zone_for_goal_line;
 		}
 		public abstract IFlight GetFlight(FsTaskDefinition task_def, FsTaskState task_state, ITracklog tracklog);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Xunit;
@@ -56,6 +57,12 @@ namespace WelviTro.FsSf_TBS.Tests
 			XmlElement r2 = (XmlElement)c.Task(2).SelectSingleNode("FsTaskResults/FsTaskResult[@id='R']");
 			Assert.Equal("ABS", Result(r2, "FsTaskResultParticipants/FsTaskParticipantResult", 4).GetAttribute("rank"));
 			Assert.Equal("1", Result(r2, "FsTaskResultParticipants/FsTaskParticipantResult", 2).GetAttribute("rank"));
+			// A comma-decimal culture reads the stored missing distances all the same.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try { c.Sf(1).CreateTaskResults(c.Fsdb, 1, All, "F", "Task 1"); }
+			finally { CultureInfo.CurrentCulture = culture; }
+			Assert.Equal(new[] { "1", "2", "3", "DNF" }, c.Task(1).SelectNodes("FsTaskResults/FsTaskResult[@id='F']/FsTaskResultParticipants/FsTaskParticipantResult/@rank").Cast<XmlNode>().Select(a => a.Value));
 		}
 
 		[Fact]

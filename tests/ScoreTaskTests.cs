@@ -30,7 +30,7 @@ namespace WelviTro.FsSf_TBS.Tests
 			// Arrivals at NORTH, the sprint turnpoint (index 2): 1, 3, 2, 4 get 60, 55, 50 and 45 s.
 			Assert.Equal(new[] { "00:01:00", "00:00:55", "00:00:50", "00:00:45" },
 				new[] { 1, 3, 2, 4 }.Select(id => c.Att(id, "FsResult/TbsBonusResult", "bonusTime_2")));
-			Assert.Equal("1", c.Att(1, "FsResult/TbsBonusResult", "totalBonusRank"));
+			Assert.Equal(new[] { "1", "2", "3", "4" }, new[] { 1, 3, 2, 4 }.Select(id => c.Att(id, "FsResult/TbsBonusResult", "totalBonusRank")));
 			Assert.Equal("1", c.Task().SelectSingleNode("FsTaskScoreParams/@numberofsprintturnpoints").Value);
 		}
 
