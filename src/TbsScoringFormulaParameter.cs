@@ -62,16 +62,13 @@ namespace WelviTro.FsSf_TBS
      
       this.ProgressBonusSize = 6;
 
-      // 0.95, from a scaled Decimal (95 with scale 2).
-      Nom_launch = new Decimal(95, 0, 0, false, 2);
-      // 0.3, from 3 with scale 1.
-      Nom_goal = new Decimal(3, 0, 0, false, 1);
+      Nom_launch = 0.95m;
+      Nom_goal = 0.3m;
       MaxAdjSpeedFactor = 1.0;
       MinAdjSpeedFactor = 0.3;
       MaxGoalTimeBottomFactor = 1.5;
       MaxGoalTimeTopFactor = 2.5;
-      // 0.002, from 2 with scale 3.
-      Turnpoint_radius_tolerance = new Decimal(2, 0, 0, false, 3);
+      Turnpoint_radius_tolerance = 0.002m;
       Score_back_time = 5;
       SprintWinnerBonus = 60;
       SprintBonusGap = 5;
@@ -79,7 +76,7 @@ namespace WelviTro.FsSf_TBS
       NoDiscardOnLastDay = false;
       Use_PWCA2019_for_LC = false;
       Use_semi_circle_control_zone_for_goal_line = true;
-      Turnpoint_radius_minimum_absolute_tolerance = new Decimal(5);
+      Turnpoint_radius_minimum_absolute_tolerance = 5m;
       Use_distance_squared_for_LC = false;
       Use_first_pilot_start_time_for_LC = false;
       Bonus_for_whole_track = false;
@@ -338,6 +335,6 @@ namespace WelviTro.FsSf_TBS
 
     public int ProgressBonusSize { get; set; }
 
+    #endregion // Properties
   }
-  #endregion // Properties
 }

@@ -215,7 +215,7 @@ namespace WelviTro.FsSf_TBS
             this.fsTaskDefinition_.RemoveAttribute("goal_altitude");
             this.adHocGoalTpIndex_ = 0;
             this.adHocGoalRadius_ = 0;
-            this._goal_altitude = -32768;
+            this._goal_altitude = short.MinValue;
         }
 
         private List<TbsTurnpoint> tbsTurnpoints_;

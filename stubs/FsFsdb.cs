@@ -216,7 +216,7 @@ namespace WelviTro.FsFsdb
 		public enum TaskType { RACE, ELAPSED_TIME }
 
 		protected List<string> _parse_errors = new List<string>();
-		protected int _goal_altitude = -32768;
+		protected int _goal_altitude = short.MinValue;
 		/// <summary>The goal line's ends; null where goal is a cylinder.</summary>
 		protected Geopoint[] _goal_line;
 		readonly XmlElement _xe_sf;
@@ -261,7 +261,7 @@ namespace WelviTro.FsFsdb
 		public double[] TaskDistances { get; private set; }
 		public double TaskDistance { get { return TaskDistances.Length > 0 ? TaskDistances[TaskDistances.Length - 1] : 0; } }
 		public double SpeedSectionDistance { get { return TaskDistances[EsTpNo - 1] - TaskDistances[SsTpNo - 1]; } }
-		public int GoalAltitude { get { return _goal_altitude != -32768 ? _goal_altitude : Turnpoints[Turnpoints.Count - 1].Altitude; } }
+		public int GoalAltitude { get { return _goal_altitude != short.MinValue ? _goal_altitude : Turnpoints[Turnpoints.Count - 1].Altitude; } }
 
 		public XmlElement GetScoreParameters()
 		{
