@@ -95,22 +95,22 @@ namespace WelviTro.FsSf_TBS
         
         private void ctr_TotalPointPenalty_Enter(object sender, EventArgs e)
         {
-            ctr_RelativePenalty.Select(0,0+ctr_RelativePenalty.Value.ToString().Length);
+            ctr_RelativePenalty.Select(0, ctr_RelativePenalty.Value.ToString().Length);
         }
 
         private void ctr_bonus_penalty_hours_Enter(object sender, EventArgs e)
         {
-            ctr_bonus_penalty_hours.Select(0, 0 + ctr_bonus_penalty_hours.Value.ToString().Length);
+            ctr_bonus_penalty_hours.Select(0, ctr_bonus_penalty_hours.Value.ToString().Length);
         }
 
         private void ctr_bonus_penalty_minutes_Enter(object sender, EventArgs e)
         {
-            ctr_bonus_penalty_minutes.Select(0, 0 + ctr_bonus_penalty_minutes.Value.ToString().Length);
+            ctr_bonus_penalty_minutes.Select(0, ctr_bonus_penalty_minutes.Value.ToString().Length);
         }
 
         private void ctr_bonus_penalty_seconds_Enter(object sender, EventArgs e)
         {
-            ctr_bonus_penalty_seconds.Select(0, 0 + ctr_bonus_penalty_seconds.Value.ToString().Length);
+            ctr_bonus_penalty_seconds.Select(0, ctr_bonus_penalty_seconds.Value.ToString().Length);
         }
         private void rb_CheckedChanged(object sender, EventArgs e)
         {

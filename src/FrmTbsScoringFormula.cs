@@ -30,14 +30,14 @@ namespace WelviTro.FsSf_TBS
 		{
 			// The up-down controls throw if a stored value lies outside their range, e.g. an
 			// altitude above 3000 or a bonus size above 50.
-			ctr_distLaunchLanding.Value = (decimal)scoringFormulaParameter_.AltitudeDifferenceLaunchLanding;
-            ctr_maxTaskSpeed.Value = (decimal)scoringFormulaParameter_.MaxTaskSpeed;
+			ctr_distLaunchLanding.Value = scoringFormulaParameter_.AltitudeDifferenceLaunchLanding;
+            ctr_maxTaskSpeed.Value = scoringFormulaParameter_.MaxTaskSpeed;
             ctr_useProgressBonus.Checked = scoringFormulaParameter_.UseProgressBonus;
             if (scoringFormulaParameter_.UseProgressBonus)
             {
                 ctr_progressBonusSize.Enabled = true;
             }
-            ctr_progressBonusSize.Value = (decimal)scoringFormulaParameter_.ProgressBonusSize;
+            ctr_progressBonusSize.Value = scoringFormulaParameter_.ProgressBonusSize;
 		}
 
 		private void SetFsScoreFormula()

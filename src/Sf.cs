@@ -1025,7 +1025,7 @@ namespace WelviTro.FsSf_TBS
 				int ranking = 1;
 				int arrivalPoints = 1000;
 				int samePointsParticipants = 0;
-				TbsParticipant prevPart = (TbsParticipant)_participants[0];
+				TbsParticipant prevPart = _participants[0];
 				foreach (TbsParticipant part in _participants)
 				{
 					if (!_taskState.IsCancelled)
@@ -1075,10 +1075,10 @@ namespace WelviTro.FsSf_TBS
 								// The extra distance is in km, and the time added is that distance
 								// at the best speed (or MaxTaskSpeed). For example, 6 km at 30
 								// km/h adds 12 min to the start point.
-								double additionalDist = (double)(_taskDefinition.TaskDistances[idx] / 1000 - p.RealDistance);
+								double additionalDist = _taskDefinition.TaskDistances[idx] / 1000 - p.RealDistance;
 								
 								double speed = (_taskScoreParams != null && _taskScoreParams.BestSpeed > 0) ?
-									(double)_taskScoreParams.BestSpeed : 
+									_taskScoreParams.BestSpeed : 
 									_tbsParameter.MaxTaskSpeed;
 								
 								DateTime lastStartTime = DateTime.MaxValue;
@@ -1129,8 +1129,8 @@ namespace WelviTro.FsSf_TBS
 		protected virtual void CalculateScoringParameter(bool pilotsInGoal)
 		{
 			_taskScoreParams = new TbsTaskScoreParams();
-			double taskDistance = (double)_taskDefinition.TaskDistance / 1000;
-			double ssDistance = (double)_taskDefinition.SpeedSectionDistance / 1000;
+			double taskDistance = _taskDefinition.TaskDistance / 1000;
+			double ssDistance = _taskDefinition.SpeedSectionDistance / 1000;
 			_taskScoreParams.TaskDistance = taskDistance;
 			_taskScoreParams.SpeedSectionDistance = ssDistance;
 			foreach (TbsParticipant p in _participants)
@@ -1236,7 +1236,7 @@ namespace WelviTro.FsSf_TBS
 			// decimals. For example, 45 km in 1.5 h gives 30.00 km/h. With no pilot in goal it is
 			// 0, and CalculateVirtualTpTimes then falls back to MaxTaskSpeed.
 			_taskScoreParams.BestSpeed = _taskScoreParams.NumberOfPilotsReachingGoal > 0 ? 
-				(double)Math.Round(_taskScoreParams.SpeedSectionDistance / ith, 2, MidpointRounding.AwayFromZero) : 0;
+				Math.Round(_taskScoreParams.SpeedSectionDistance / ith, 2, MidpointRounding.AwayFromZero) : 0;
 
 			// The winner's adjustment speed mirrors the best speed inside the [min, max] band.
 			// With band 20..40 and a best speed of 30, the result is 40 + 20 - 30 = 30. With a
@@ -1645,7 +1645,7 @@ namespace WelviTro.FsSf_TBS
 							timeOfTask = maxtime;
 							toLow = true;
 						}
-						if (atts != null && atts.ContainsKey(("rank")))
+						if (atts != null && atts.ContainsKey("rank"))
 						{
 							toLow = atts["rank"].Equals("ABS");
 							toHigh = atts["rank"].Equals("DNF");
@@ -1902,7 +1902,7 @@ namespace WelviTro.FsSf_TBS
 
 			XmlElement xe_FsTaskResult = CreateTaskResultElement(xe_task, resultId, title);
 			XmlElement xe_FsTaskScoreParams2 = (XmlElement)xe_FsTaskScoreParams.CloneNode(true);
-			XmlElement xe_FsTaskDefinition = (XmlElement)(((XmlElement)xe_task.SelectSingleNode("FsTaskDefinition")).CloneNode(true));
+			XmlElement xe_FsTaskDefinition = (XmlElement)xe_task.SelectSingleNode("FsTaskDefinition").CloneNode(true);
 			
 			xe_FsTaskResult.AppendChild(xe_FsTaskScoreParams2);
 			xe_FsTaskResult.AppendChild(xe_FsTaskDefinition);

@@ -52,7 +52,7 @@ namespace WelviTro.FsSf_TBS
       if (_dictionary.ContainsKey("FsResult.missingdistance"))
       {
         // Parsed with the invariant culture it is stored in.
-        _missing_distance = Double.Parse(_dictionary["FsResult.missingdistance"], NFI); ;
+        _missing_distance = Double.Parse(_dictionary["FsResult.missingdistance"], NFI);
       }
     }
 
@@ -122,7 +122,7 @@ namespace WelviTro.FsSf_TBS
             if (_dictionary.ContainsKey("FsResult.TbsBonusResult"))
             {
                 xe.SetAttribute("totalBonusTime_show", TbsUtil.FormatTime(_dictionary["FsResult.TbsBonusResult.totalBonusTime"]));
-                xe.SetAttribute("totalBonusTime", _dictionary["FsResult.TbsBonusResult.totalBonusTime"].ToString());
+                xe.SetAttribute("totalBonusTime", _dictionary["FsResult.TbsBonusResult.totalBonusTime"]);
             }
 
             // A special note if participant was included on pilot list, but didn't perform a flight
