@@ -404,9 +404,7 @@ namespace WelviTro.FsSf_TBS
 		}
 		protected void LoadAllParticipants(XmlElement xe_t)
 		{
-			int intHelpVal;
-			Util.ParseInt(xe_t.GetAttribute("id"),out intHelpVal);
-			this._taskId = intHelpVal; 
+			Util.ParseInt(xe_t.GetAttribute("id"), out this._taskId);
 			string xPath = "FsParticipants/FsParticipant/FsFlightData";
 			XmlNodeList nl = xe_t.SelectNodes(xPath);
 			if (nl.Count == 0)
@@ -971,9 +969,9 @@ namespace WelviTro.FsSf_TBS
 			}
 			if (_writeTimeDistanceGraphToFile)
 			{
-				long x = Convert.ToInt64(_taskScoreParams.TimeOfLastPilotInGoal.TotalSeconds);
 				GetLeadingCalculator().WriteLeadingInfo(
-					Xss.UtcTotalSeconds, x, _taskDefinition.SpeedSectionDistance, fsdb.GetTaskPath(_taskId));
+					Xss.UtcTotalSeconds, Convert.ToInt64(_taskScoreParams.TimeOfLastPilotInGoal.TotalSeconds),
+					_taskDefinition.SpeedSectionDistance, fsdb.GetTaskPath(_taskId));
 			}
 			// The maximum progress bonus is seconds per speed section km, rounded to whole seconds
 			// after the distance is rounded to metres in km. For example, 42195.4 m becomes 42.195
@@ -1393,8 +1391,7 @@ namespace WelviTro.FsSf_TBS
 						tm.task_score_counts = new bool[task_ids.Length];
 						for (int k = 0; k < task_ids.Length; k++)
 						{
-							TimeSpan timeOfTask = maxTaskTimes[task_ids[k]];
-							tm.task_times[k] = timeOfTask;
+							tm.task_times[k] = maxTaskTimes[task_ids[k]];
 							tm.sum_all_times += tm.task_times[k];
 						}
 						t.team_members.Add(tm);
@@ -1454,8 +1451,7 @@ namespace WelviTro.FsSf_TBS
 				XmlElement xe_FsTaskScoreParams = (XmlElement)xe_FsTask.SelectSingleNode(xPath);
 				if (xe_FsTaskScoreParams == null)
 					throw new ApplicationException("GetTaskMaxTimes: '" + xPath + "' not found");
-				TimeSpan ts = TimeSpan.Parse(xe_FsTaskScoreParams.GetAttribute("maxtime"));
-				d.Add(task_id, ts);
+				d.Add(task_id, TimeSpan.Parse(xe_FsTaskScoreParams.GetAttribute("maxtime")));
 			}
 			return d;
 		}
@@ -1663,8 +1659,7 @@ namespace WelviTro.FsSf_TBS
 
 						if (atts != null && atts.ContainsKey("totalBonusTime"))
 						{
-							TimeSpan bonus = TimeSpan.Parse(atts["totalBonusTime"]);
-							ts.BonusTime = bonus;
+							ts.BonusTime = TimeSpan.Parse(atts["totalBonusTime"]);
 						}
 						cp.AddTaskScore(ts);
 					}
@@ -1868,8 +1863,7 @@ namespace WelviTro.FsSf_TBS
 						string attTSTmp = "FsResult.TbsBonusResult.bonusTime_" + (kp.Key - 1);
 						if (atts.ContainsKey(attTSTmp))
 						{
-							TbsTurnpointBonusParticipant tpTmp = new TbsTurnpointBonusParticipant(id, atts, kp.Key - 1);
-							tpsTmp.Add(kp.Key, tpTmp);
+							tpsTmp.Add(kp.Key, new TbsTurnpointBonusParticipant(id, atts, kp.Key - 1));
 						}
 					}
 					tp = new TbsTaskBonusParticipant(id, atts);
