@@ -63,18 +63,18 @@ namespace WelviTro.FsSf_TBS
             get
             {
                 TimeSpan bp = TimeSpan.Zero;
-                TimeSpan _bp = TimeSpan.FromSeconds(
+                TimeSpan duration = TimeSpan.FromSeconds(
                     (double)ctr_bonus_penalty_hours.Value * 3600
                     + (double)ctr_bonus_penalty_minutes.Value * 60
                     + (double)ctr_bonus_penalty_seconds.Value);
 
                 if (rb_bonus.Checked)
                 {
-                    bp = bp.Subtract(_bp);
+                    bp = bp.Subtract(duration);
                 }
                 else
                 {
-                    bp = bp.Add(_bp);
+                    bp = bp.Add(duration);
                 }
 
                 return bp;

@@ -56,15 +56,15 @@ namespace WelviTro.FsSf_TBS
 			if (this.DialogResult != DialogResult.OK)
 				return;
 			// number the checked turnpoints in list order
-			int cgo = 1;
+			int sprintIndex = 1;
 			// Sprint goals get numbers 1, 2, 3 in list order, e.g. checked items 2 and 4 become
 			// goals 1 and 2.
 			for (int tp = 0; tp < ctr_TurnPointsList.Items.Count; tp++)
 			{
 				if (ctr_TurnPointsList.GetItemCheckState(tp) == CheckState.Checked)
 				{
-					task_.SetSprintGoal(tp, cgo);
-					cgo++;
+					task_.SetSprintGoal(tp, sprintIndex);
+					sprintIndex++;
 				}
 				else
 					task_.RemoveSprintGoal(tp);

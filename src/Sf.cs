@@ -74,7 +74,7 @@ namespace WelviTro.FsSf_TBS
 		{
 			bool ok = false;
 			TbsScoringFormulaParameter sp = _tbsParameter;
-			string tp = fsdb.GetTaskPath(task_id);
+			string taskPath = fsdb.GetTaskPath(task_id);
 
 			double task_flown_distance = td.TaskDistance;
 
@@ -88,21 +88,21 @@ namespace WelviTro.FsSf_TBS
 			string tracklogFileName = "";
 			int iv0 = 0;
 
-			string tplf = Util.FindTracklogFilePath(tp, participantId);
-			if (tplf != null)
+			string tracklogFilePath = Util.FindTracklogFilePath(taskPath, participantId);
+			if (tracklogFilePath != null)
 			{
-				tracklogFileName = Path.GetFileName(tplf);
+				tracklogFileName = Path.GetFileName(tracklogFilePath);
 
 				try
 				{
 					Tracklog tl = null;
-					if (tplf.ToLower().EndsWith(".kml"))
+					if (tracklogFilePath.ToLower().EndsWith(".kml"))
 					{
-						tl = Tracklog.ParseKmlLog(File.ReadAllText(tplf), (float)td.QnhSetting);
+						tl = Tracklog.ParseKmlLog(File.ReadAllText(tracklogFilePath), (float)td.QnhSetting);
 					}
-					else if (tplf.ToLower().EndsWith(".igc"))
+					else if (tracklogFilePath.ToLower().EndsWith(".igc"))
 					{
-						tl = Tracklog.ParseIgcLog(File.ReadAllText(tplf), (float)td.QnhSetting);
+						tl = Tracklog.ParseIgcLog(File.ReadAllText(tracklogFilePath), (float)td.QnhSetting);
 					}
 					else
 					{
@@ -118,7 +118,7 @@ namespace WelviTro.FsSf_TBS
 				}
 				catch (Exception x)
 				{
-					MessageBox.Show("Could not process '" + tplf + "'\r\n" + x.ToString());
+					MessageBox.Show("Could not process '" + tracklogFilePath + "'\r\n" + x.ToString());
 				}
 			}
 			if (flight != null)
@@ -132,7 +132,7 @@ namespace WelviTro.FsSf_TBS
 				{
 					if (_writeTimeDistanceGraphToFile)
 					{
-						GetLeadingCalculator().WriteTimeDistanceGraphToFile(t, tplf);
+						GetLeadingCalculator().WriteTimeDistanceGraphToFile(t, tracklogFilePath);
 					}
 					// iv0 is stored with the flight data so scoring can later complete the leading
 					// area without reparsing the tracklog.
@@ -178,7 +178,7 @@ namespace WelviTro.FsSf_TBS
 				}
 				catch (Exception x)
 				{
-					MessageBox.Show("Could not set FlightData for '" + tplf + "'\r\n" + x.ToString());
+					MessageBox.Show("Could not set FlightData for '" + tracklogFilePath + "'\r\n" + x.ToString());
 					return false;
 				}
 				string warning = "";
@@ -410,10 +410,10 @@ namespace WelviTro.FsSf_TBS
 			if (nl.Count == 0)
 				throw new ApplicationException("You must re-check all tracklogs before you can score the task.");
 			_participants = new List<TbsParticipant>();
-			foreach (XmlElement flr in nl)
+			foreach (XmlElement flightData in nl)
 			{
 				_participants.Add(LoadParticipant(
-					(XmlElement)flr.ParentNode));
+					(XmlElement)flightData.ParentNode));
 			}
 		}
 		private void LoadTask(XmlElement xe_t)
@@ -989,7 +989,7 @@ namespace WelviTro.FsSf_TBS
 			{
 				// The leading coefficient gap to the best pilot is rounded to five decimals before
 				// scaling, so the bonus is repeatable across runs.
-				double XX = Math.Round(
+				double leadingCoefficientGap = Math.Round(
 					participant.Result.Lc - _taskScoreParams.SmallestLeadingCoefficient,
 					5, MidpointRounding.AwayFromZero);
 
@@ -997,7 +997,7 @@ namespace WelviTro.FsSf_TBS
 				// example, with Lmin 4 and Lc 5, LN = 1 - 1 / 2 = 0.5, which is half the maximum
 				// bonus. The pilot holding Lmin gets the full bonus.
 				double Lm = Math.Pow(_taskScoreParams.SmallestLeadingCoefficient, 0.5);
-				double LD = XX / Lm;
+				double LD = leadingCoefficientGap / Lm;
 				double LN = 1 - LD;
 				if (LN < 0)
 				{
@@ -1222,7 +1222,7 @@ namespace WelviTro.FsSf_TBS
 			}
 			// Best finish time in hours. It is the divisor for BestSpeed, so it only has meaning
 			// when at least one pilot reached goal.
-			double ith = _taskScoreParams.Best_finish_time.TotalHours;
+			double bestFinishHours = _taskScoreParams.Best_finish_time.TotalHours;
 			_taskScoreParams.GoalRatio = 
 				(double)_taskScoreParams.NumberOfPilotsReachingGoal/_taskScoreParams.NumberOfPilotsFlying;
 			// Both adjustment speed limits come from MaxTaskSpeed scaled by a factor and rounded
@@ -1234,7 +1234,7 @@ namespace WelviTro.FsSf_TBS
 			// decimals. For example, 45 km in 1.5 h gives 30.00 km/h. With no pilot in goal it is
 			// 0, and CalculateVirtualTpTimes then falls back to MaxTaskSpeed.
 			_taskScoreParams.BestSpeed = _taskScoreParams.NumberOfPilotsReachingGoal > 0 ? 
-				Math.Round(_taskScoreParams.SpeedSectionDistance / ith, 2, MidpointRounding.AwayFromZero) : 0;
+				Math.Round(_taskScoreParams.SpeedSectionDistance / bestFinishHours, 2, MidpointRounding.AwayFromZero) : 0;
 
 			// The winner's adjustment speed mirrors the best speed inside the [min, max] band.
 			// With band 20..40 and a best speed of 30, the result is 40 + 20 - 30 = 30. With a
@@ -1263,9 +1263,9 @@ namespace WelviTro.FsSf_TBS
 			}
 			// The goal time cap is a multiple of the best finish time in hours, and the multiple
 			// shrinks as that time grows. For example, with a bottom factor of 1.2, a top factor
-			// of 2 and ith = 1.5 h, the cap is max(1.2, 2 - 0.75) * 1.5 = 1.875 h.
+			// of 2 and bestFinishHours = 1.5 h, the cap is max(1.2, 2 - 0.75) * 1.5 = 1.875 h.
 			_taskScoreParams.MaxTimeForGoal = TimeSpan.FromHours(
-				Math.Max(_tbsParameter.MaxGoalTimeBottomFactor, _tbsParameter.MaxGoalTimeTopFactor - ith / 2) * ith);
+				Math.Max(_tbsParameter.MaxGoalTimeBottomFactor, _tbsParameter.MaxGoalTimeTopFactor - bestFinishHours / 2) * bestFinishHours);
 			_taskScoreParams.NumberOfSprintTurnpoints = _taskDefinition.SprintTurnpoints.Count;
 		}
 		private void CalculateValidity()

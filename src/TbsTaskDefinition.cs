@@ -137,23 +137,23 @@ namespace WelviTro.FsSf_TBS
             TbsScoringFormulaParameter sfp_e =
                 new TbsScoringFormulaParameter(
                     this.GetScoreParameters(), 0, true);
-            double buf = (double)sfp_e.Turnpoint_radius_tolerance;
-            double mout = (double)sfp_e.Turnpoint_radius_minimum_absolute_tolerance;
+            double tolerance = (double)sfp_e.Turnpoint_radius_tolerance;
+            double minimumTolerance = (double)sfp_e.Turnpoint_radius_minimum_absolute_tolerance;
             // Applies the radius tolerance (at least the minimum absolute tolerance) and then
             // moves 1 m inward. For example, an entry with radius 1000, a tolerance of 0.005 and a
             // minimum of 5 gives outside = max(5, 1000 - 1000/1.005 ≈ 4.98) = 5, so the new radius
             // is 1000 + 5 - 1 = 1004.
             if (adHocGoalIsExit_)
             {
-                double beyond = Math.Max(mout,((this.adHocGoalRadius_ / (1.0 - buf))
+                double beyond = Math.Max(minimumTolerance,((this.adHocGoalRadius_ / (1.0 - tolerance))
                         - this.adHocGoalRadius_));
                 this.adHocGoalRadius_ = Math.Round(
                     this.adHocGoalRadius_ - beyond+1,0,MidpointRounding.AwayFromZero);
             }
             else
             {
-                double outside = Math.Max(mout,this.adHocGoalRadius_ -
-                (this.adHocGoalRadius_ / (1.0 + buf)));
+                double outside = Math.Max(minimumTolerance,this.adHocGoalRadius_ -
+                (this.adHocGoalRadius_ / (1.0 + tolerance)));
                 this.adHocGoalRadius_ = Math.Round(
                     this.adHocGoalRadius_ + outside - 1, 0, MidpointRounding.AwayFromZero);
             }
