@@ -7,7 +7,7 @@ using static WelviTro.FsSf_TBS.Tests.Comp;
 
 namespace WelviTro.FsSf_TBS.Tests
 {
-	/// <summary>J2: checking a pilot's tracklog writes FsFlightData with the crossings.</summary>
+	/// <summary>Checking a pilot's tracklog writes FsFlightData with the crossings.</summary>
 	public class CheckTracklogTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelviTro.FsSf_TBS.Tests
 {
-	/// <summary>J1 and J9: the formula's settings and the host's queries.</summary>
+	/// <summary>The formula's settings and the host's queries.</summary>
 	public class FormulaTests
 	{
 		static XmlElement Formula(string atts)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WelviTro.FsSf_TBS.Tests
 {
-	/// <summary>J5: a penalty or bonus given through the dialog.</summary>
+	/// <summary>A penalty or bonus given through the dialog.</summary>
 	public class PenaltyTests
 	{
 		static bool Show(Comp c, int id, Action<Form> answer, out TaskParticipant tp)

@@ -8,7 +8,7 @@ using static WelviTro.FsSf_TBS.Tests.Comp;
 
 namespace WelviTro.FsSf_TBS.Tests
 {
-	/// <summary>J6, J7 and J8: task, competition and team results of two scored tasks.</summary>
+	/// <summary>Task, competition and team results of two scored tasks.</summary>
 	public class ResultsTests
 	{
 		static readonly List<int> All = new List<int> { 1, 2, 3, 4 };

@@ -7,7 +7,7 @@ using static WelviTro.FsSf_TBS.Tests.Comp;
 
 namespace WelviTro.FsSf_TBS.Tests
 {
-	/// <summary>J3 and J4: defining sprints and scoring a task.</summary>
+	/// <summary>Defining sprints and scoring a task.</summary>
 	public class ScoreTaskTests
 	{
 
