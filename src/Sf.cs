@@ -140,20 +140,18 @@ namespace WelviTro.FsSf_TBS
 				}
 
 				double distance = flight.Distance;
+				// The distance is capped at the task distance, and speed section times are
+				// recorded, in race and elapsed-time tasks alike.
+				if (distance > task_flown_distance)
 				{
-					// The distance is capped at the task distance, and speed section times are
-					// recorded, in race and elapsed-time tasks alike.
-					if (distance > task_flown_distance)
-					{
-						distance = task_flown_distance;
-					}
-					fs_speed_section_times_start = flight.StartOfSpeedSectionTime;
-					fs_speed_section_times_end   = flight.EndOfSpeedSectionTime;
-					fs_speed_section_altitudes_end = flight.EndOfSpeedSectionAltitude;
-					if (flight.LastCountingTracklogPoint != null)
-					{
-						finished_task = flight.LastCountingTracklogPoint.Time;
-					}
+					distance = task_flown_distance;
+				}
+				fs_speed_section_times_start = flight.StartOfSpeedSectionTime;
+				fs_speed_section_times_end   = flight.EndOfSpeedSectionTime;
+				fs_speed_section_altitudes_end = flight.EndOfSpeedSectionAltitude;
+				if (flight.LastCountingTracklogPoint != null)
+				{
+					finished_task = flight.LastCountingTracklogPoint.Time;
 				}
 				try
 				{
