@@ -213,8 +213,6 @@ namespace WelviTro.FsFsdb
 
 	public class FsTaskDefinition
 	{
-		public enum TaskType { RACE, ELAPSED_TIME }
-
 		protected List<string> _parse_errors = new List<string>();
 		protected int _goal_altitude = short.MinValue;
 		/// <summary>The goal line's ends; null where goal is a cylinder.</summary>
@@ -236,7 +234,6 @@ namespace WelviTro.FsFsdb
 				_goal_altitude = i;
 			double d;
 			QnhSetting = Util.ParseDouble(td.GetAttribute("qnh_setting"), out d) ? d : 1013.25;
-			TypeOfTask = td.GetAttribute("type") == "RACE" ? TaskType.RACE : TaskType.ELAPSED_TIME;
 			foreach (XmlElement xe in td.SelectNodes("FsStartGate"))
 			{
 				Time t;
@@ -252,7 +249,6 @@ namespace WelviTro.FsFsdb
 		public List<Turnpoint> Turnpoints { get; } = new List<Turnpoint>();
 		public int SsTpNo { get; set; }
 		public int EsTpNo { get; set; }
-		public TaskType TypeOfTask { get; }
 		public double QnhSetting { get; }
 		public List<Time> StartGates { get; } = new List<Time>();
 		public int Max_time_en_route_from_tp_no { get; }
